@@ -1,0 +1,13 @@
+// Stands in for SlimDX: the base exception of failed calls.
+using System;
+
+namespace SlimDX
+{
+    public class SlimDXException : Exception
+    {
+        public SlimDXException(string message)
+            : base(message)
+        {
+        }
+    }
+}
