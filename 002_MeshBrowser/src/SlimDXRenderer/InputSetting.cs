@@ -48,9 +48,9 @@ namespace MeshBrowser.SlimDXRenderer
 
         public void MousePick()
         {
-            // Picking runs only when the pick mode is not MeshPick.None; otherwise the click does
+            // Picking runs only when the pick mode is not PickType.NONE; otherwise the click does
             // nothing.
-            if (Singleton<ModuleManager>.Instance.Pick != MeshPick.None)
+            if (Singleton<ModuleManager>.Instance.Pick != PickType.NONE)
                 Singleton<ModuleManager>.Instance.Picking();
         }
 
@@ -58,7 +58,7 @@ namespace MeshBrowser.SlimDXRenderer
         {
             // Uses the same pick-mode gate as MousePick. MoveCursor calls this after every cursor
             // step, so cursor picking follows the cursor.
-            if (Singleton<ModuleManager>.Instance.Pick != MeshPick.None)
+            if (Singleton<ModuleManager>.Instance.Pick != PickType.NONE)
                 Singleton<ModuleManager>.Instance.CursorPicking();
         }
 

@@ -19,9 +19,6 @@ using Framework;
 
 namespace MeshBrowser.SlimDXRenderer
 {
-    /// <summary>Pick action of none, points or primitives.</summary>
-    public enum PickType { NONE, POINTS, PRIMITIVES };
-
     /// <summary>
     /// SlimDX Mesh Viewer module manager. Implements singleton design pattern.
     /// </summary>
@@ -599,7 +596,7 @@ namespace MeshBrowser.SlimDXRenderer
         {
             // Reads the non-public static DpiX property through reflection and turns it into a
             // factor against 96 dpi, so 120 dpi gives k = 1.25.
-            PropertyInfo pInfo = typeof(SystemParameters).GetProperty("DpiX",
+            System.Reflection.PropertyInfo pInfo = typeof(SystemParameters).GetProperty("DpiX",
                 BindingFlags.NonPublic | BindingFlags.Static);
             int dpi = (int)pInfo.GetValue(null, null);
             double k = (double)(dpi / 96.0);

@@ -173,7 +173,7 @@ namespace MeshBrowser.SlimDXRenderer
                     indices[3 * j + 1] = (uint)t.V2;
                     indices[3 * j + 2] = (uint)t.V3;
                 }
-                obj.AddMeshIndices("main" + i, MeshType.triangle, indices);
+                obj.AddMeshIndices("main" + i, MeshType.TriangleMesh, indices);
                 obj.EnableDrawIndices("main" + i);
             }
 
@@ -183,7 +183,7 @@ namespace MeshBrowser.SlimDXRenderer
                 indices[2 * j] = j;
                 indices[2 * j + 1] = (uint)(j + pCnt);
             }
-            obj.AddMeshIndices("normal", MeshType.line, indices);
+            obj.AddMeshIndices("normal", MeshType.LineMesh, indices);
             if (showVector)
             {
                 indices = new uint[pCnt * 2];
@@ -192,7 +192,7 @@ namespace MeshBrowser.SlimDXRenderer
                     indices[2 * j] = j;
                     indices[2 * j + 1] = (uint)(j + pCnt);
                 }
-                obj.AddMeshIndices("vector", MeshType.line, indices);
+                obj.AddMeshIndices("vector", MeshType.LineMesh, indices);
             }
         }
 

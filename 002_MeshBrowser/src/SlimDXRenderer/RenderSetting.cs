@@ -76,7 +76,7 @@ namespace MeshBrowser.SlimDXRenderer
             {
                 // The scene object is looked up by a name built from the current mesh index, so
                 // index 3 looks up "Mesh3".
-                Object3D sample = SceneManager.Instance.GetObject("Mesh" + ModuleManager.Instance.CurrentMesh);
+                SlimDXRenderSystem.Core.Object3D sample = SceneManager.Instance.GetObject("Mesh" + ModuleManager.Instance.CurrentMesh);
                 // When no object has that name the assignment is dropped without notice and the
                 // stored flag keeps its old value.
                 if (sample != null)
@@ -220,11 +220,11 @@ namespace MeshBrowser.SlimDXRenderer
             // culling as it is.
             switch (Culling)
             {
-                case Cull.none: Culling = Cull.cw;
+                case Cull.None: Culling = Cull.Clockwise;
                     break;
-                case Cull.cw: Culling = Cull.ccw;
+                case Cull.Clockwise: Culling = Cull.Counterclockwise;
                     break;
-                case Cull.ccw: Culling = Cull.none;
+                case Cull.Counterclockwise: Culling = Cull.None;
                     break;
             }
         }
@@ -235,11 +235,11 @@ namespace MeshBrowser.SlimDXRenderer
             // starting mode; any other mode is left unchanged.
             switch (Fillmode)
             {
-                case FillMode.point: Fillmode = FillMode.wire;
+                case FillMode.Point: Fillmode = FillMode.Wireframe;
                     break;
-                case FillMode.wire: Fillmode = FillMode.solid; 
+                case FillMode.Wireframe: Fillmode = FillMode.Solid; 
                     break;
-                case FillMode.solid: Fillmode = FillMode.point;
+                case FillMode.Solid: Fillmode = FillMode.Point;
                     break;
             }
         }

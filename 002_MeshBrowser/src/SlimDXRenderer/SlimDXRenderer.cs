@@ -36,7 +36,7 @@ namespace MeshBrowser.SlimDXRenderer
         /// <summary>
         /// Direct3D version to be rendered.
         /// </summary>
-        private D3DVersion d3dVersion = D3DVersion.D3D9;
+        private D3DVersion d3dVersion = D3DVersion.Direct3D9;
         /// <summary>
         /// Direct3D version to be rendered.
         /// </summary>

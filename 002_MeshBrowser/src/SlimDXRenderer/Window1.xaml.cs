@@ -23,12 +23,6 @@ using SlimDXRenderSystem.Managers;
 namespace MeshBrowser.SlimDXRenderer
 {
 	/// <summary>
-	/// updateProgress has this shape; it takes a fraction that is scaled to the 0 to 100 range of
-	/// the progress bar.
-	/// </summary>
-	public delegate void ProgressInfo(double progress);
-
-	/// <summary>
 	/// Selects how a click in the render view is read: NONE leaves it for camera manipulation,
 	/// POINTS picks a vertex and PRIMITIVES picks a triangle.
 	/// </summary>
@@ -340,7 +334,7 @@ namespace MeshBrowser.SlimDXRenderer
 						TreeViewItem childitem = new TreeViewItem() { Header = group.Name };
 						item.Items.Add(childitem);
 						childitem.Tag = group;
-						foreach (Object3D obj in group.Objects.Values)
+						foreach (SlimDXRenderSystem.Core.Object3D obj in group.Objects.Values)
 						{
 							TreeViewItem element = new TreeViewItem() { Header = obj.Name };
 							childitem.Items.Add(element);

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Media;
-using SlimDXRenderSystem.Tool;
 using SlimDX;
 
 namespace SlimDXRenderSystem.Core

@@ -63,7 +63,7 @@ namespace SlimDXRenderSystem.Direct3D9
             }
             set
             {
-                if (d3d.CheckDeviceMultisampleType(0, DeviceType.Hardware, Format.X8R8G8B8, true, value))
+                if (d3d.CheckDeviceMultisampleType(0, DeviceType.Hardware, Format.X8R8G8B8, true, (MultisampleType)value))
                 {
                     multisample = value;
                     Singleton<RenderManager>.Instance.Reset();
@@ -101,7 +101,7 @@ namespace SlimDXRenderSystem.Direct3D9
                 BackBufferFormat = Format.X8R8G8B8,
                 BackBufferHeight = (int)(Singleton<RenderManager>.Instance.RenderWindow.ActualHeight * dpiy / 96d) - 3,
                 BackBufferWidth = (int)(Singleton<RenderManager>.Instance.RenderWindow.ActualWidth * dpix / 96d) - 3,
-                Multisample = multisample
+                Multisample = (MultisampleType)multisample
             };
 
             width = presentParams.BackBufferWidth;

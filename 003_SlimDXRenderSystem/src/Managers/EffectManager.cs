@@ -44,11 +44,11 @@ namespace SlimDXRenderSystem.Managers
         /// <param name="filename"></param>
         public void LoadEffectFromFile(string filename)
         {
-            // Only DirectX9 creates an effect; for any other version superEffect keeps its earlier
+            // Only Direct3D9 creates an effect; for any other version superEffect keeps its earlier
             // instance, or stays null.
             switch(RenderManager.Instance.D3dVersion)
             {
-                case D3DVersion.DirectX9:
+                case D3DVersion.Direct3D9:
                     superEffect = new Effect9();
                     break;
             }
@@ -69,7 +69,7 @@ namespace SlimDXRenderSystem.Managers
         {
             switch (RenderManager.Instance.D3dVersion)
             {
-                case D3DVersion.DirectX9:
+                case D3DVersion.Direct3D9:
                         superEffect = new Effect9();
                     break;
             }
