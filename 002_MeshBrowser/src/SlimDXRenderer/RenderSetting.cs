@@ -268,6 +268,7 @@ namespace MeshBrowser.SlimDXRenderer
 
         public void SaveSingleFrame()
         {
+            RenderManager.Instance.CaptureScreenshot("Screenshot", ModuleManager.Instance.NumScreenShots++);
         }
 
         public void SaveAnimationFrames()
