@@ -323,8 +323,8 @@ namespace MeshBrowser.SlimDXRenderer
                         CurrentObject.Primitives[pickedPrimId].V2, CurrentObject.Primitives[pickedPrimId].V3);
             }
             else
-                MessageBox.Show("Current mesh has only " + CurrentObject.Points.Length.ToString() +
-                    " vertices, cannot pick vertex no. " + index.ToString() + ".", "Index out of range",
+                MessageBox.Show("Current mesh has only " + CurrentObject.Primitives.Length.ToString() +
+                    " triangles, cannot pick triangle no. " + index.ToString() + ".", "Index out of range",
                     MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
 

@@ -603,7 +603,7 @@ namespace MeshBrowser.SlimDXRenderer
 			// Reuses the vertex dialog with a different title and label.
 			findVertex.Title = "Find Triangle";
 			findVertex.IndexLabel.Content = "Triangle index:";
-			findVertex.IndexUpDown.Maximum = ModuleManager.Instance.CurrentObject.Points.Length - 1;
+			findVertex.IndexUpDown.Maximum = ModuleManager.Instance.CurrentObject.Primitives.Length - 1;
 			findVertex.IndexUpDown.Value = 0;
 			if (findVertex.ShowDialog() == true)
 			{
@@ -639,7 +639,7 @@ namespace MeshBrowser.SlimDXRenderer
 				if (dlg.cbWrl.IsChecked.Value && !dlg.orig[3]) extensions.Add(".wrl");
 				if (dlg.cbPly.IsChecked.Value && !dlg.orig[4]) extensions.Add(".ply");
 				if (dlg.cbCmx.IsChecked.Value && !dlg.orig[5]) extensions.Add(".cmx");
-				if (dlg.cbCmx.IsChecked.Value && !dlg.orig[6]) extensions.Add(".off");
+				if (dlg.cbOff.IsChecked.Value && !dlg.orig[6]) extensions.Add(".off");
 
 				if (extensions.Count > 0)
 				{
