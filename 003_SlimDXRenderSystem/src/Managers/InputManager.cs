@@ -23,8 +23,18 @@ namespace SlimDXRenderSystem.Managers {
 		Mouse mouse;
 		MouseState mouseState;
 		MouseState oldMouseState;
+		Joystick joystick;
+		JoystickState joystickState;
 		private bool acquiredMouse = false;
 		private bool acquiredKeyboard = false;
+
+		// A full push of a controller axis gives this value, so the handlers' divisors make small
+		// steps per frame; roll is given in radians.
+		const float AXIS_SCALE = 10f;
+		const float ROLL_SCALE = 0.05f;
+		// Sideways push that counts as a swipe, and the least time between two swipes:
+		const float SWIPE_THRESHOLD = 5f;
+		static readonly TimeSpan SWIPE_TIMEOUT = TimeSpan.FromSeconds(1);
 
 		// Timeout reference for keypolling reduction:
 		DateTime lastUpdateTime;
@@ -125,6 +135,12 @@ namespace SlimDXRenderSystem.Managers {
 				keyboard.SetCooperativeLevel(wndHandle, CooperativeLevel.Nonexclusive | CooperativeLevel.Foreground);
 				mouse = new Mouse(dinput);
 				mouse.SetCooperativeLevel(wndHandle, CooperativeLevel.Nonexclusive | CooperativeLevel.Foreground);
+				// The first attached game controller, if there is one:
+				foreach (DeviceInstance device in dinput.GetDevices(DeviceClass.GameController, DeviceEnumerationFlags.AttachedOnly)) {
+					joystick = new Joystick(dinput, device.InstanceGuid);
+					joystick.SetCooperativeLevel(wndHandle, CooperativeLevel.Nonexclusive | CooperativeLevel.Foreground);
+					break;
+				}
 			} catch (Exception ex) {
 				System.Windows.MessageBox.Show(ex.Message);
 				return;
@@ -279,6 +295,55 @@ namespace SlimDXRenderSystem.Managers {
 			if (acquiredMouse) {
 				UpdateMouse();
 			}
+			if (joystick != null) {
+				UpdateController();
+			}
+		}
+
+		/// <summary>
+		/// Updates the controller: calls the actions of the held controller keys with its axes,
+		/// or, with none held, a swipe action for a sideways push.
+		/// </summary>
+		private void UpdateController() {
+			// Acquire and poll device
+			if (joystick.Acquire().IsFailure) return;
+			if (joystick.Poll().IsFailure) return;
+			// Get new controller state
+			joystickState = joystick.GetCurrentState();
+			if (Result.Last.IsFailure) return;
+
+			float x = Axis(joystickState.X) * AXIS_SCALE;
+			float y = Axis(joystickState.Y) * AXIS_SCALE;
+			float z = Axis(joystickState.Z) * AXIS_SCALE;
+			bool keyHeld = false;
+			// Run controller move actions
+			if (controllerMoveKeyActions != null) {
+				foreach (Key action in controllerMoveKeyActions.Keys) {
+					if (keyState.IsPressed(action)) {
+						keyHeld = true;
+						controllerMoveKeyActions[action](x, y, z);
+					}
+				}
+			}
+			// Run controller roll actions
+			if (controllerRollKeyActions != null) {
+				foreach (Key action in controllerRollKeyActions.Keys) {
+					if (keyState.IsPressed(action)) {
+						keyHeld = true;
+						controllerRollKeyActions[action](Axis(joystickState.RotationZ) * ROLL_SCALE, z);
+					}
+				}
+			}
+			// Swipe at most once per timeout
+			DateTime now = DateTime.Now;
+			if (!keyHeld && Math.Abs(x) > SWIPE_THRESHOLD && now - lastSwipeTime > SWIPE_TIMEOUT) {
+				lastSwipeTime = now;
+				if (x < 0) {
+					if (swipeLeft != null) swipeLeft();
+				} else if (swipeRight != null) {
+					swipeRight();
+				}
+			}
 		}
 
 		/// <summary>
@@ -403,6 +468,13 @@ namespace SlimDXRenderSystem.Managers {
 		#endregion
 
 		#region Private help methods
+
+		/// <summary>
+		/// Maps an axis of DirectInput's default range 0..65535 to -1..1.
+		/// </summary>
+		private static float Axis(int value) {
+			return (value - 32767.5f) / 32767.5f;
+		}
 		
 		/// <summary>
 		/// Test, if given key was PRESSED. A key will only be considered
@@ -469,6 +541,10 @@ namespace SlimDXRenderSystem.Managers {
 			if (keyboard != null && ! keyboard.Disposed) {
 				keyboard.Dispose();
 				keyboard = null;
+			}
+			if (joystick != null && ! joystick.Disposed) {
+				joystick.Dispose();
+				joystick = null;
 			}
 		}
 	}
