@@ -222,36 +222,6 @@ namespace SlimDX
             return m;
         }
 
-        public static Matrix RotationX(float angle)
-        {
-            float c = (float)Math.Cos(angle);
-            float s = (float)Math.Sin(angle);
-            Matrix m = Identity;
-            m.M22 = c; m.M23 = s;
-            m.M32 = -s; m.M33 = c;
-            return m;
-        }
-
-        public static Matrix RotationY(float angle)
-        {
-            float c = (float)Math.Cos(angle);
-            float s = (float)Math.Sin(angle);
-            Matrix m = Identity;
-            m.M11 = c; m.M13 = -s;
-            m.M31 = s; m.M33 = c;
-            return m;
-        }
-
-        public static Matrix RotationZ(float angle)
-        {
-            float c = (float)Math.Cos(angle);
-            float s = (float)Math.Sin(angle);
-            Matrix m = Identity;
-            m.M11 = c; m.M12 = s;
-            m.M21 = -s; m.M22 = c;
-            return m;
-        }
-
         public static Matrix Scaling(float x, float y, float z)
         {
             Matrix m = Identity;

@@ -8,7 +8,7 @@ namespace SlimDX
     /// Three floats; matrices apply to it as a row vector (v * M).
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct Vector3 : IEquatable<Vector3>
+    public struct Vector3
     {
         public float X;
         public float Y;
@@ -142,31 +142,6 @@ namespace SlimDX
         public static Vector3 operator /(Vector3 value, float scale)
         {
             return new Vector3(value.X / scale, value.Y / scale, value.Z / scale);
-        }
-
-        public static bool operator ==(Vector3 left, Vector3 right)
-        {
-            return left.Equals(right);
-        }
-
-        public static bool operator !=(Vector3 left, Vector3 right)
-        {
-            return !left.Equals(right);
-        }
-
-        public bool Equals(Vector3 other)
-        {
-            return X == other.X && Y == other.Y && Z == other.Z;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Vector3 && Equals((Vector3)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 1021);
         }
     }
 }

@@ -2,11 +2,14 @@
 // vertex declaration.
 namespace SlimDX.Direct3D9
 {
-    public class VertexBuffer : ComObject
+    /// <summary>
+    /// A buffer that keeps its bytes.
+    /// </summary>
+    public abstract class Resource : ComObject
     {
         private readonly byte[] data;
 
-        public VertexBuffer(Device device, int sizeInBytes, Usage usage, VertexFormat format, Pool pool)
+        protected Resource(int sizeInBytes)
         {
             data = new byte[sizeInBytes];
         }
@@ -25,26 +28,19 @@ namespace SlimDX.Direct3D9
         }
     }
 
-    public class IndexBuffer : ComObject
+    public class VertexBuffer : Resource
     {
-        private readonly byte[] data;
+        public VertexBuffer(Device device, int sizeInBytes, Usage usage, VertexFormat format, Pool pool)
+            : base(sizeInBytes)
+        {
+        }
+    }
 
+    public class IndexBuffer : Resource
+    {
         public IndexBuffer(Device device, int sizeInBytes, Usage usage, Pool pool, bool sixteenBit)
+            : base(sizeInBytes)
         {
-            data = new byte[sizeInBytes];
-        }
-
-        /// <summary>
-        /// A stream over the buffer's bytes from offset; a size of 0 locks to the end.
-        /// </summary>
-        public DataStream Lock(int offset, int size, LockFlags flags)
-        {
-            return new DataStream(data, offset, size == 0 ? data.Length - offset : size);
-        }
-
-        public Result Unlock()
-        {
-            return Result.Record(0);
         }
     }
 
