@@ -243,9 +243,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.left != null)
         {
-          searchSubtree(n.left, p);
+          if (n.left != null) searchSubtree(n.left, p);
           if ((n.right != null))
           {
             double diff = loc[n.axis] - p[n.axis];
@@ -269,9 +268,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.right != null)
         {
-          searchSubtree(n.right, p);
+          if (n.right != null) searchSubtree(n.right, p);
           if ((n.left != null))
           {
             double diff = p[n.axis] - loc[n.axis];
@@ -301,9 +299,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.left != null)
         {
-          searchSubtreeY(n.left, p); 
+          if (n.left != null) searchSubtreeY(n.left, p);
           if ((n.right != null))
           {
             // The far child is searched only when the splitting plane is closer than the best
@@ -326,9 +323,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.right != null)
         {
-          searchSubtreeY(n.right, p);
+          if (n.right != null) searchSubtreeY(n.right, p);
           if ((n.left != null))
           {
             double diff = p.X - loc.X;
@@ -354,9 +350,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.left != null)
         {
-          searchSubtreeZ(n.left, p);
+          if (n.left != null) searchSubtreeZ(n.left, p);
           if ((n.right != null))
           {
             double diff = loc.Y - p.Y;
@@ -377,9 +372,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.right != null)
         {
-          searchSubtreeZ(n.right, p);
+          if (n.right != null) searchSubtreeZ(n.right, p);
           if ((n.left != null))
           {
             double diff = p.Y - loc.Y;
@@ -406,9 +400,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.left != null)
         {
-          searchSubtreeX(n.left, p);
+          if (n.left != null) searchSubtreeX(n.left, p);
           if ((n.right != null))
           {
             double diff = loc.Z - p.Z;
@@ -430,9 +423,8 @@ namespace MeshBrowser.SlimDXRenderer
             nearest = n.point;
           }
         }
-        if (n.right != null)
         {
-          searchSubtreeX(n.right, p);
+          if (n.right != null) searchSubtreeX(n.right, p);
           if ((n.left != null))
           {
             double diff = p.Z - loc.Z;
