@@ -731,7 +731,7 @@ namespace MeshBrowser.SlimDXRenderer
                     byte[] faceData1 = binaryReader.ReadBytes(listLengthLength);
                     int listLength = 0;
                     if (listLengthLength == 1) listLength = faceData1[0];
-                    if (listLengthLength == 2) listLength = BitConverter.ToUInt16(faceData1, 0);
+                    if (listLengthLength == 2) listLength = BitConverter.ToUInt16(reverse2(faceData1, 0), 0);
                     int[] indexes = new int[listLength];
 
                     byte[] faceData2 = binaryReader.ReadBytes(listLength * ListItemLength);
