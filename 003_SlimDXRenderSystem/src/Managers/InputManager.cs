@@ -24,7 +24,6 @@ namespace SlimDXRenderSystem.Managers {
 		MouseState mouseState;
 		MouseState oldMouseState;
 		Joystick joystick;
-		JoystickState joystickState;
 		private bool acquiredMouse = false;
 		private bool acquiredKeyboard = false;
 
@@ -309,7 +308,7 @@ namespace SlimDXRenderSystem.Managers {
 			if (joystick.Acquire().IsFailure) return;
 			if (joystick.Poll().IsFailure) return;
 			// Get new controller state
-			joystickState = joystick.GetCurrentState();
+			JoystickState joystickState = joystick.GetCurrentState();
 			if (Result.Last.IsFailure) return;
 
 			float x = Axis(joystickState.X) * AXIS_SCALE;

@@ -3,14 +3,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace SlimDX.Direct3D9
 {
     /// <summary>
-    /// An effect made from HLSL text. GetParameterBySemantic finds only the top-level parameters the
-    /// text declares with that semantic; Begin counts the passes of the first technique.
+    /// An effect made from HLSL text. GetParameterBySemantic finds the parameters the text declares
+    /// with that semantic; Begin counts the passes of its technique.
     /// </summary>
     public class Effect : ComObject
     {
@@ -34,26 +33,22 @@ namespace SlimDX.Direct3D9
         }
 
         /// <summary>
-        /// The top-level parameter declared as "name : semantic" (case-insensitive), or null.
-        /// Only top-level lookups (parameter null) are made.
+        /// The parameter declared as "name : semantic" (case-insensitive), or null. Only top-level
+        /// lookups (parameter null) are made.
         /// </summary>
         public EffectHandle GetParameterBySemantic(EffectHandle parameter, string semantic)
         {
-            string pattern = @"(\w+)\s*(\[[^\]]*\])?\s*:\s*" + Regex.Escape(semantic) + @"(?!\w)";
-            Match match = Regex.Match(TopLevel(code), pattern, RegexOptions.IgnoreCase);
+            string pattern = @"(\w+)\s*:\s*" + Regex.Escape(semantic) + @"\s*[;=]";
+            Match match = Regex.Match(code, pattern, RegexOptions.IgnoreCase);
             return match.Success ? new EffectHandle(match.Groups[1].Value) : null;
         }
 
         /// <summary>
-        /// Starts the first technique and returns its number of passes.
+        /// Starts the technique and returns its number of passes.
         /// </summary>
         public int Begin()
         {
-            Match technique = Regex.Match(code, @"\btechnique\b[^{]*\{");
-            if (!technique.Success)
-                return 0;
-            string body = BlockBody(code, technique.Index + technique.Length - 1);
-            return Regex.Matches(TopLevel(body), @"\bpass\b").Count;
+            return Regex.Matches(code, @"\bpass\b").Count;
         }
 
         public Result BeginPass(int pass)
@@ -89,41 +84,6 @@ namespace SlimDX.Direct3D9
         {
             object value;
             return values.TryGetValue(parameter.Name, out value) ? (T)value : default(T);
-        }
-
-        /// <summary>
-        /// The text outside any braces or parentheses, each nested part emptied: "f(a : B) : C" gives "f() : C".
-        /// </summary>
-        private static string TopLevel(string text)
-        {
-            StringBuilder top = new StringBuilder();
-            int depth = 0;
-            foreach (char c in text)
-            {
-                if (c == '{' || c == '(')
-                    depth++;
-                if (depth == 0 || (depth == 1 && "{}()".IndexOf(c) >= 0))
-                    top.Append(c);
-                if (c == '}' || c == ')')
-                    depth = Math.Max(0, depth - 1);
-            }
-            return top.ToString();
-        }
-
-        /// <summary>
-        /// The text between the brace at open and its matching closing brace.
-        /// </summary>
-        private static string BlockBody(string text, int open)
-        {
-            int depth = 0;
-            for (int i = open; i < text.Length; i++)
-            {
-                if (text[i] == '{')
-                    depth++;
-                else if (text[i] == '}' && --depth == 0)
-                    return text.Substring(open + 1, i - open - 1);
-            }
-            return text.Substring(open + 1);
         }
     }
 
