@@ -102,6 +102,9 @@ namespace MeshBrowser.SlimDXRenderer
 			// A 40 ms interval gives 25 ticks per second.
 			dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 40);
 			dispatcherTimer.Start();
+
+			if ((bool)MeshBrowser.Properties.Settings.Default["ShowWizard"])
+				showWelcomeWizard();
 		}
 
 		void dispatcherTimer_Tick(object sender, EventArgs e)
