@@ -14,7 +14,16 @@ namespace Client {
                 return;
             }
             ObjLoader loader = new ObjLoader();
-            TriangleMesh mesh = loader.Execute( args[0] );
+            TriangleMesh mesh;
+            if (args.Length > 0)
+                mesh = loader.Execute( args[0] );
+            else {
+                // Started without a file, the window shows a sphere under "*no file loaded*";
+                // Next or File > Open then asks for one.
+                GeoidSource placeholder = new GeoidSource();
+                placeholder.Execute(1.0d, new Point3D(0.0d, 0.0d, 0.0d));
+                mesh = placeholder.result;
+            }
             SlimDXRenderer renderer = new SlimDXRenderer();
             renderer.ShowRenderWindow( new TriangleMesh[] { mesh } );
         }
