@@ -276,6 +276,9 @@ namespace MeshBrowser.SlimDXRenderer
             // flags given to Setup, so Setup must come first.
             objects[index] = new Object3D("Mesh" + index.ToString(), showColor, showVector, showEdgeColor);
             objects[index].SetMesh(mesh);
+            // Picks made on the old mesh may lie past the end of the new one.
+            pickedPointId = 0;
+            pickedPrimId = 0;
 
             // Each call moves the cursor light back to the origin.
             SceneManager.Instance.CursorLight.Position = new Vector3(0.0f, 0.0f, 0.0f);
