@@ -133,14 +133,14 @@ namespace MeshBrowser.SlimDXRenderer
                 if (ShowVector && vectors != null)
                 {
                     Point3D p = vectors[i];
-                    vertices[i + vbCount] = new SlimDX.Vector3((float)(v.X + p[0]), (float)(v.Y + p[1]), (float)(v.Z + p[2]));
-                    vertNormals[i + vbCount] = new SlimDX.Vector3(1, 0, 0);
+                    vertices[i + 2 * vbCount] = new SlimDX.Vector3((float)(v.X + p[0]), (float)(v.Y + p[1]), (float)(v.Z + p[2]));
+                    vertNormals[i + 2 * vbCount] = new SlimDX.Vector3(1, 0, 0);
                     if (ShowColor && colors != null)
                     {
-                        vertColors[i + vbCount] = colors[i].GetInt();
+                        vertColors[i + 2 * vbCount] = colors[i].GetInt();
                     }
                     else
-                        vertColors[i + vbCount] = new Framework.ColorRGBA(0.5f, 0.5f, 0.5f).GetInt();
+                        vertColors[i + 2 * vbCount] = new Framework.ColorRGBA(0.5f, 0.5f, 0.5f).GetInt();
                 }
             }
 
@@ -190,7 +190,7 @@ namespace MeshBrowser.SlimDXRenderer
                 for (uint j = 0; j < pCnt && j < uint.MaxValue; j++)
                 {
                     indices[2 * j] = j;
-                    indices[2 * j + 1] = (uint)(j + pCnt);
+                    indices[2 * j + 1] = (uint)(j + 2 * pCnt);
                 }
                 obj.AddMeshIndices("vector", MeshType.LineMesh, indices);
             }
@@ -211,7 +211,7 @@ namespace MeshBrowser.SlimDXRenderer
                 vertices[i] = new SlimDX.Vector3((float)v.X, (float)v.Y, (float)v.Z);
                 vertNormals[i] = new SlimDX.Vector3((float)-vertNormal.X, (float)-vertNormal.Y, (float)-vertNormal.Z);
 
-                if (showColor)
+                if (showColor && colors != null)
                 {
                     vertColors[i] = colors[i].GetInt();
                 }
@@ -238,15 +238,17 @@ namespace MeshBrowser.SlimDXRenderer
 
             for (int i = 0; i < vbCount; i++)
             {
-                Point3D v = points[i];
-                Point3D vertNormal = (normals == null) ? new Point3D() : normals[i];
+                // With edge colours each primitive has its own copy of its first edge, V1 then V2.
+                int k = !showEdgeColor ? i : (i % 2 == 0 ? primitives[i / 2].V1 : primitives[i / 2].V2);
+                Point3D v = points[k];
+                Point3D vertNormal = (normals == null) ? new Point3D() : normals[k];
 
                 vertices[i] = new SlimDX.Vector3((float)v.X, (float)v.Y, (float)v.Z);
                 vertNormals[i] = new SlimDX.Vector3((float)-vertNormal.X, (float)-vertNormal.Y, (float)-vertNormal.Z);
 
-                if (showColor)
+                if (showColor && colors != null)
                 {
-                    vertColors[i] = colors[i].GetInt();
+                    vertColors[i] = colors[k].GetInt();
                 }
                 else
                     vertColors[i] = new Framework.ColorRGBA(0.5f, 0.5f, 0.5f).GetInt();
