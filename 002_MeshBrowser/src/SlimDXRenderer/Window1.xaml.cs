@@ -58,6 +58,11 @@ namespace MeshBrowser.SlimDXRenderer
 		/// managers before setup and input registration finish.
 		/// </summary>
 		private bool initializing = false;
+		/// <summary>
+		/// Held by a loader thread from its start to its end, so a second load (Next pressed twice)
+		/// waits instead of filling the managers at the same time.
+		/// </summary>
+		private object loadLock = new object();
 
 		public Window1(TriangleMesh[] inputMeshes, bool showColors, bool showVectors)
 		{
@@ -148,6 +153,7 @@ namespace MeshBrowser.SlimDXRenderer
 
 			new System.Threading.Thread(delegate()
 			{
+				System.Threading.Monitor.Enter(loadLock);
 				// Polls every 100 ms until onLoaded clears the flag.
 				while (initializing)
 					System.Threading.Thread.Sleep(100);
@@ -174,6 +180,7 @@ namespace MeshBrowser.SlimDXRenderer
 				{
 					m_slimDXControl.Rendering = true;
 				}));
+				System.Threading.Monitor.Exit(loadLock);
 			}).Start();
 		}
 
@@ -275,6 +282,7 @@ namespace MeshBrowser.SlimDXRenderer
 			m_slimDXControl.Rendering = false;
 			new System.Threading.Thread(delegate()
 			{
+				System.Threading.Monitor.Enter(loadLock);
 				TriangleMesh[] meshes = new TriangleMesh[1];
 				meshes[0] = loader.Load(fn, updateProgress);
 				// A file that loads before onLoaded finishes still waits here before touching the
@@ -302,6 +310,7 @@ namespace MeshBrowser.SlimDXRenderer
 				{
 					m_slimDXControl.Rendering = true;
 				}));
+				System.Threading.Monitor.Exit(loadLock);
 			}).Start();
 		}
 
@@ -361,7 +370,9 @@ namespace MeshBrowser.SlimDXRenderer
 					item.Items.Add(new TreeViewItem() { Header = light.Name, Tag = light });
 				}
 
-				// register pick action
+				// register pick action, once however often the tree is rebuilt
+				ModuleManager.Instance.VertexPickAction -= VertexPick;
+				ModuleManager.Instance.PrimitivePickAction -= PrimitivePick;
 				ModuleManager.Instance.VertexPickAction += VertexPick;
 				ModuleManager.Instance.PrimitivePickAction += PrimitivePick;
 			}
@@ -657,8 +668,15 @@ namespace MeshBrowser.SlimDXRenderer
 					startInfo.Verb = "runas";
 					System.Diagnostics.Process p = new System.Diagnostics.Process();
 					p.StartInfo = startInfo;
-					p.Start();
-					p.WaitForExit();
+					try
+					{
+						p.Start();
+						p.WaitForExit();
+					}
+					catch (System.ComponentModel.Win32Exception)
+					{
+						// Thrown when the user declines the elevation prompt; nothing is registered then.
+					}
 				}
 			}
 		}
