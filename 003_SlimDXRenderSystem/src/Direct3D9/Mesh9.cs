@@ -122,7 +122,7 @@ namespace SlimDXRenderSystem.Direct3D9
                         }
                         catch (SlimDXException e)
                         {
-                            MessageBox.Show(e.Message);
+                            throw e;
                         }
                     }
                 }
