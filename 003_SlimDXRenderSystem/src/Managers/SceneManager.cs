@@ -338,9 +338,9 @@ namespace SlimDXRenderSystem.Managers
 		/// Loads the world.
 		/// </summary>
 		public void LoadWorld() {
-			Stream s = new FileStream("world.bin", FileMode.Open, FileAccess.Read, FileShare.Read);
+			Stream s = new MemoryStream(File.ReadAllBytes("world.bin"));
 			BinaryReader r = new BinaryReader(s);
-			worldMatrix = ReadMatrix(r);
+			WorldMatrix = ReadMatrix(r);
 			foreach (Group g in sceneGroups.Values) {
 				g.Position = ReadVector(r);
 				g.RotationMatrix = ReadMatrix(r);
@@ -407,6 +407,8 @@ namespace SlimDXRenderSystem.Managers
 				}
 				// Remove all references
 				sceneGroups.Clear();
+				// Keep the undefined-group constant:
+				sceneGroups.Add("Undefined", undefGrp);
 			}
 		}
 
