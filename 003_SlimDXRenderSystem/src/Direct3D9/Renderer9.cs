@@ -156,7 +156,8 @@ namespace SlimDXRenderSystem.Direct3D9
                 Assembly executing = this.GetType().Assembly;
                 string executingName = executing.ToString().Split(',')[0];
                 Uri u = new Uri(string.Format("pack://application:,,,/{0};component/Resources/Textures/point.bmp", executingName));
-                pointTex = Texture.FromStream(device, Application.GetResourceStream(u).Stream);
+                using (Stream stream = Application.GetResourceStream(u).Stream)
+                    pointTex = Texture.FromStream(device, stream);
             }
             catch (Exception e)
             {
@@ -266,9 +267,8 @@ namespace SlimDXRenderSystem.Direct3D9
 
         public override void CaptureScreenshot(string name)
         {
-            Surface backbuffer = device.GetBackBuffer(0, 0);
-            Surface.ToFile(backbuffer, name, ImageFileFormat.Bmp);
-            backbuffer.Dispose();
+            using (Surface backbuffer = device.GetBackBuffer(0, 0))
+                Surface.ToFile(backbuffer, name, ImageFileFormat.Bmp);
         }
 
         public override void SaveLightTransformations(string file)
@@ -308,7 +308,7 @@ namespace SlimDXRenderSystem.Direct3D9
 
         public override void LoadLightTransformations(string file)
         {
-            BinaryReader reader = new BinaryReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read));
+            BinaryReader reader = new BinaryReader(new MemoryStream(File.ReadAllBytes(file)));
 
             // load direction
             float x, y, z;
@@ -368,6 +368,11 @@ namespace SlimDXRenderSystem.Direct3D9
             {
                 fontSprite.Dispose();
                 fontSprite = null;
+            }
+            if (pointTex != null && !pointTex.Disposed)
+            {
+                pointTex.Dispose();
+                pointTex = null;
             }
 
             base.Dispose();
