@@ -49,6 +49,7 @@ namespace SlimDXRenderSystem.Managers
             switch(RenderManager.Instance.D3dVersion)
             {
                 case D3DVersion.Direct3D9:
+                    Dispose();
                     superEffect = new Effect9();
                     break;
             }
@@ -70,6 +71,7 @@ namespace SlimDXRenderSystem.Managers
             switch (RenderManager.Instance.D3dVersion)
             {
                 case D3DVersion.Direct3D9:
+                        Dispose();
                         superEffect = new Effect9();
                     break;
             }
