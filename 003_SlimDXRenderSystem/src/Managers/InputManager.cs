@@ -149,6 +149,7 @@ namespace SlimDXRenderSystem.Managers {
 			keyState = new KeyboardState();
 			mouseState = new MouseState();
 			// Remember the time for timeout-polling:
+			lastUpdateTime = DateTime.Now;
 			lastSwipeTime = DateTime.Now;
 		}
 
@@ -404,7 +405,7 @@ namespace SlimDXRenderSystem.Managers {
 			if (mouseClickActions != null) {
 				foreach (MouseObject action in mouseClickActions.Keys) {
 					if (MousepressTest(action)) {
-						if (mouseState.X <= 1 && mouseState.Y <= 1 && mouseState.Z <= 1)
+						if (Math.Abs(mouseState.X) <= 1 && Math.Abs(mouseState.Y) <= 1 && Math.Abs(mouseState.Z) <= 1)
 							// Make sure the mouse has hardly moved
 							mouseClickActions[action]();
 					}
