@@ -37,8 +37,8 @@ namespace MeshBrowser.SlimDXRenderer
                     }
                     string tmp = line.Substring(0, line.IndexOf(']'));
                     tmpCount += tmp.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Length;
-                    // Each block found replaces the count taken from an earlier block.
-                    pointsCount = tmpCount / 3;
+                    // The blocks' counts add up, as the second pass reads every block.
+                    pointsCount += tmpCount / 3;
                 }
                 if (line.Contains("coordIndex ["))
                 {
@@ -52,7 +52,7 @@ namespace MeshBrowser.SlimDXRenderer
                     string tmp = line.Substring(0, line.IndexOf(']'));
                     tmpCount += tmp.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Length;
                     // Example: "0, 1, 2, -1, 2, 3, 0, -1" holds 8 numbers, which gives 2 faces.
-                    indicesCount = tmpCount / 4;
+                    indicesCount += tmpCount / 4;
                 }
             }
 
@@ -64,6 +64,8 @@ namespace MeshBrowser.SlimDXRenderer
 
             int index = 0;
             int cellIndex = 0;
+            // Each coordIndex block counts from the first vertex of the point block before it.
+            int firstVertex = 0;
 
             var numbInfo = new System.Globalization.NumberFormatInfo();
             // Numbers are parsed with "." as the decimal separator whatever the current culture.
@@ -76,6 +78,7 @@ namespace MeshBrowser.SlimDXRenderer
                 {
                     line = sr.ReadLine();
                     var list = new System.Collections.Generic.List<double>();
+                    firstVertex = index;
                     while (!line.Contains("]"))
                     {
                         var list2 = line.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
@@ -113,7 +116,7 @@ namespace MeshBrowser.SlimDXRenderer
                     {
                         // Corners are taken as first, third, second, which reverses the winding.
                         // The example above yields (0, 2, 1) and (2, 0, 3).
-                        data.AddTriangle(cellIndex, new Framework.Triangle(list[i * 4], list[i * 4 + 2], list[i * 4 + 1]));
+                        data.AddTriangle(cellIndex, new Framework.Triangle(firstVertex + list[i * 4], firstVertex + list[i * 4 + 2], firstVertex + list[i * 4 + 1]));
                         cellIndex++;
                         // The fourth value of each group must be -1. Otherwise reading stops with
                         // an exception, after that triangle has already been added.
