@@ -198,12 +198,16 @@ namespace MeshBrowser.SlimDXRenderer
     private void ReadStlFile()
     {
       // The first line decides only between the ASCII and binary readers, which open the file
-      // again by name. An empty file gives null from ReadLine and throws on ToLower.
+      // again by name. An empty file gives null from ReadLine and throws on ToLower. A binary
+      // header may begin with "solid" too, so such a file of 84 bytes plus 50 per facet counted
+      // at byte 80 goes to the binary reader.
       using (StreamReader inputFile = new StreamReader(nameOfFile))
       {
         //  Determine the type of file - first line of the file wil tell us
         String firstLine = inputFile.ReadLine().ToLower();
-        if (firstLine.StartsWith("solid"))
+        long length = inputFile.BaseStream.Length;
+        inputFile.BaseStream.Position = 80;
+        if (firstLine.StartsWith("solid") && (length < 84 || length != 84 + 50L * new BinaryReader(inputFile.BaseStream).ReadUInt32()))
         {
           ReadAsciiStlFile();
         }
