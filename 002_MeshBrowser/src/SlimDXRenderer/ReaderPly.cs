@@ -153,7 +153,9 @@ namespace MeshBrowser.SlimDXRenderer
             nfi = new System.Globalization.NumberFormatInfo();
             nfi.NumberDecimalSeparator = ".";
 
-            StreamReader streamReader = new StreamReader(fileName);
+            // Latin-1 reads one character per byte, so the header's byte count below holds for
+            // any comment characters.
+            StreamReader streamReader = new StreamReader(fileName, System.Text.Encoding.GetEncoding("iso-8859-1"));
             string line = null;
 
             // Counts down the two element lines still missing. "element vertex" and "element face"
@@ -186,8 +188,8 @@ namespace MeshBrowser.SlimDXRenderer
                 while ((line = streamReader.ReadLine()) != null && !line.StartsWith("end_header"))
                 {
                     currentLine++;
-                    // Adds the line plus one byte for its newline, which holds for single-byte
-                    // text with "\n" line ends. Example: "ply" adds 4 and "format
+                    // Adds the line plus one byte for its newline; "\r\n" line ends are added
+                    // before the binary body is read. Example: "ply" adds 4 and "format
                     // binary_little_endian 1.0" adds 32.
                     verticesBytes += line.Length + 1;
                     if (line.StartsWith("element ver"))
@@ -381,7 +383,8 @@ namespace MeshBrowser.SlimDXRenderer
                     }
                 }
                 // The loop stops on the "end_header" line without counting it, so its bytes are
-                // added here. After this step verticesBytes is the offset of the first body byte.
+                // added here. After this step verticesBytes is the offset of the first body byte
+                // in a file of "\n" line ends.
                 verticesBytes += line.Length + 1;
                 // A nonzero value means the vertex or the face element line was missing.
                 if (ok != 0)
@@ -401,7 +404,10 @@ namespace MeshBrowser.SlimDXRenderer
                 {
                     // The header byte count is passed because the StreamReader has already
                     // buffered past the header, so the base stream position cannot mark where the
-                    // body starts.
+                    // body starts. A "\r\n" after "ply" adds one byte to each header line.
+                    streamReader.BaseStream.Position = 3;
+                    if (streamReader.BaseStream.ReadByte() == '\r' && streamReader.BaseStream.ReadByte() == '\n')
+                        verticesBytes += currentLine + 1;
                     ReadVerticesBinary(ref streamReader,
                         format,
                         vertexDataLength,
