@@ -20,6 +20,9 @@ namespace MeshBrowser.SlimDXRenderer
         public DataSet ReadFile(string fileName, ProgressInfo progress)
         {
             this.progress = progress;
+            numberOfVertices = 0;
+            cellArray.Clear();
+            verticesHash.Clear();
             FileStream fis = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             BinaryReader binReader = new BinaryReader(fis);
 

@@ -15,6 +15,7 @@ namespace MeshBrowser.SlimDXRenderer
 
         public DataSet ReadFile(string fileName)
         {
+            numberOfCells = numberOfVertices = indexOfVertex = indexOfTriangle = 0;
             FileStream fis = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             BinaryReader binReader = new BinaryReader(fis);
 

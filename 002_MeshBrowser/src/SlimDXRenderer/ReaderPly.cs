@@ -152,6 +152,9 @@ namespace MeshBrowser.SlimDXRenderer
             // whatever the machine's locale is.
             nfi = new System.Globalization.NumberFormatInfo();
             nfi.NumberDecimalSeparator = ".";
+            // A reader used again counts lines and keeps messages for the new file only.
+            currentLine = 0;
+            exception = null;
 
             // Latin-1 reads one character per byte, so the header's byte count below holds for
             // any comment characters.

@@ -57,6 +57,11 @@ namespace MeshBrowser.SlimDXRenderer
         /// <returns>Dataset with data from input file.</returns>
         public DataSet ReadFile(string fileName)
         {
+            // Each file starts from no vertices, cells or lines, so a reader can be used again.
+            numberOfVertices = actualLine = 0;
+            cellNormalsArray.Clear();
+            cellArray.Clear();
+            verticesHash.Clear();
             StreamReader streamReader = new StreamReader(fileName);
             string line = null;
             int tempCount = 0;

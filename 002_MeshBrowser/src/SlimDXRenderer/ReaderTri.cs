@@ -55,6 +55,9 @@ namespace MeshBrowser.SlimDXRenderer
         public DataSet ReadFile(string fileName, ProgressInfo progress)
         {
             this.progress = progress;
+            // A reader used again counts lines and keeps messages for the new file only.
+            actualLine = 0;
+            exception = null;
             StreamReader streamReader = new StreamReader(fileName);
             string line = null;
 
