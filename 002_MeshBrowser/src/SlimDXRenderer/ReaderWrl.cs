@@ -24,11 +24,11 @@ namespace MeshBrowser.SlimDXRenderer
             while (!sr.EndOfStream)
             {
                 string line = sr.ReadLine();
-                // Numbers are read from the line after the opening bracket up to the line that
-                // holds "]". Text after "]" on that line is ignored.
+                // Numbers are read from just after the opening bracket, on its line or the lines
+                // below, up to the "]". Text after "]" on that line is ignored.
                 if (line.Contains("point ["))
                 {
-                    line = sr.ReadLine();
+                    line = line.Substring(line.IndexOf("point [") + 7);
                     int tmpCount = 0;
                     while (!line.Contains("]"))
                     {
@@ -42,7 +42,7 @@ namespace MeshBrowser.SlimDXRenderer
                 }
                 if (line.Contains("coordIndex ["))
                 {
-                    line = sr.ReadLine();
+                    line = line.Substring(line.IndexOf("coordIndex [") + 12);
                     int tmpCount = 0;
                     while (!line.Contains("]"))
                     {
@@ -76,7 +76,7 @@ namespace MeshBrowser.SlimDXRenderer
                 string line = sr.ReadLine();
                 if (line.Contains("point ["))
                 {
-                    line = sr.ReadLine();
+                    line = line.Substring(line.IndexOf("point [") + 7);
                     var list = new System.Collections.Generic.List<double>();
                     firstVertex = index;
                     while (!line.Contains("]"))
@@ -99,7 +99,7 @@ namespace MeshBrowser.SlimDXRenderer
                 }
                 if (line.Contains("coordIndex ["))
                 {
-                    line = sr.ReadLine();
+                    line = line.Substring(line.IndexOf("coordIndex [") + 12);
                     var list = new System.Collections.Generic.List<int>();
                     while (!line.Contains("]"))
                     {
