@@ -37,11 +37,11 @@ namespace MeshBrowser.SlimDXRenderer
             //                   .                          .
             //                   50 byteov - normala + vertikalne suradnice bunky (3 x (3x4)) + 2 prazdne znaky                       
             // ----------------------------------------------------------------
-            binReader.BaseStream.Position = 80;
-            // pocet buniek v subore
-            numberOfCells = (int)binReader.ReadUInt32();
             try
             {
+                binReader.BaseStream.Position = 80;
+                // pocet buniek v subore
+                numberOfCells = (int)binReader.ReadUInt32();
                 for (int i = 0; i < numberOfCells; i++)
                 {
                     ReadTriangleNormal(binReader);

@@ -32,7 +32,7 @@ namespace MeshBrowser.SlimDXRenderer
                 throw new Exception("Input file isn't original Live for Speed .cmx file.");
             }
             binReader.BaseStream.Position = 9;
-            if (binReader.ReadByte() != 1)
+            if (binReader.BaseStream.ReadByte() != 1)
             {
                 fis.Close();
                 throw new Exception("Input file isn't car model.");

@@ -125,6 +125,7 @@ namespace MeshBrowser.SlimDXRenderer
                 }
             }
 
+            sr.Close();
             return data;
         }
     }
