@@ -94,7 +94,7 @@ namespace MeshBrowser.SlimDXRenderer
         {
             Triangle triangle = new Triangle(0, 0, 0);
 
-            if (numberOfVertices == 0)
+            if (numberOfVertices == 0 && !vertex1.Equals(vertex2) && !vertex1.Equals(vertex3) && !vertex2.Equals(vertex3))
             {
                 verticesHash.Add(vertex1, 0);
                 verticesHash.Add(vertex2, 1);

@@ -129,8 +129,10 @@ namespace MeshBrowser.SlimDXRenderer
                 case "uint32":
                     return 4;
                 case "float":
+                case "float32":
                     return 4;
                 case "double":
+                case "float64":
                     return 8;
                 default:
                     return 0;
@@ -654,12 +656,14 @@ namespace MeshBrowser.SlimDXRenderer
                         coord[0] = BitConverter.ToSingle(reverse4(vertexData, 0), 0);
                         coord[1] = BitConverter.ToSingle(reverse4(vertexData, 4), 0);
                         coord[2] = BitConverter.ToSingle(reverse4(vertexData, 8), 0);
+                        ReadProps(i, vertexData, 12);
                     }
                     else if (vertexCoordinateLength == 8)
                     {
                         coord[0] = BitConverter.ToDouble(reverse8(vertexData, 0), 0);
                         coord[1] = BitConverter.ToDouble(reverse8(vertexData, 8), 0);
                         coord[2] = BitConverter.ToDouble(reverse8(vertexData, 16), 0);
+                        ReadProps(i, vertexData, 24);
                     }
                     dataSet.AddVertex(i, new Point3D(coord[0], coord[1], coord[2]));
                     // Progress is reported at vertex 0, 10000, 20000 and so on.

@@ -100,10 +100,9 @@ namespace MeshBrowser.SlimDXRenderer
             }
             // Closes input stream.
             streamReader.Close();
-            // After TrimToSize the capacity equals the item count, so numberOfCells is the number
-            // of "facet normal" lines read.
+            // numberOfCells is the number of "facet normal" lines read.
             cellNormalsArray.TrimToSize();
-            numberOfCells = cellNormalsArray.Capacity;
+            numberOfCells = cellNormalsArray.Count;
             // Tests if all cells have normals.
             if (numberOfCells != tempCount)
             {
@@ -224,10 +223,10 @@ namespace MeshBrowser.SlimDXRenderer
             // and (B, C, D) give (0, 1, 2) and (1, 2, 3), with numberOfVertices at 4.
             Triangle triangle = new Triangle(0,0,0);
             // Is this first vertice?
-            if (numberOfVertices == 0)
+            if (numberOfVertices == 0 && !vertex1.Equals(vertex2) && !vertex1.Equals(vertex3) && !vertex2.Equals(vertex3))
             {
-                // The first triangle adds all three points directly. If two of them are equal,
-                // Hashtable.Add throws on the duplicate key and ReadFile reports the line.
+                // The first triangle adds all three points directly; one with two equal points
+                // takes the path below instead.
                 verticesHash.Add(vertex1,0);
                 verticesHash.Add(vertex2, 1);
                 verticesHash.Add(vertex3, 2);

@@ -61,10 +61,10 @@ namespace MeshBrowser.SlimDXRenderer
             StreamReader streamReader = new StreamReader(fileName);
             string line = null;
 
-            // Starts at 2 and drops by one for each count line; the header scan stops when it
-            // reaches 0. Two lines of the same kind also bring it to 0, which leaves the other
-            // count at 0.
-            byte ok = 0x02;
+            // One bit for each count still missing, 0x02 for triangles and 0x01 for vertices. Each
+            // count line clears its own bit, so a repeated line leaves the other bit set; the
+            // header scan stops when both are cleared.
+            byte ok = 0x03;
             try
             {
                 // Reads file header from the begining.
@@ -79,12 +79,12 @@ namespace MeshBrowser.SlimDXRenderer
                     if (line.IndexOf("NUMBER OF TRI") > 0)
                     {
                         numberOfCells = IntNumber(line);
-                        ok--;
+                        ok &= 0x01;
                     }
                     else if (line.IndexOf("NUMBER OF VER") > 0)
                     {
                         numberOfVertices = IntNumber(line);
-                        ok--;
+                        ok &= 0x02;
                     }
                     if (ok == 0)
                     {
