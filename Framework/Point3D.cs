@@ -82,11 +82,6 @@ namespace Framework
             return x * p.x + y * p.y + z * p.z;
         }
 
-        public double dotProduct(Point3D p)
-        {
-            return DotProduct(p);
-        }
-
         public double SquareDistanceTo(Point3D p)
         {
             Point3D d = this - p;

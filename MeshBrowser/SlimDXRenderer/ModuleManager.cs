@@ -380,7 +380,7 @@ namespace MeshBrowser.SlimDXRenderer
                     midPoint = (p1 + p2 + p3) * (1.0 / (double)3.0);
                     
                     temp = midPoint - posObj;
-                    tempVal = temp.dotProduct(temp);
+                    tempVal = temp.DotProduct(temp);
                     if (tempVal < closestDist)
                     {
                         minIndex = j;

@@ -106,7 +106,7 @@ namespace MeshBrowser.SlimDXRenderer
             int vbCount = points.Length;
 
             Point3D boxDim = bb.MaxPoint - bb.MinPoint;
-            double boxDiam = Math.Sqrt(boxDim.dotProduct(boxDim));
+            double boxDiam = Math.Sqrt(boxDim.DotProduct(boxDim));
 
             double normalLen = boxDiam * 0.05;
             SlimDX.Vector3[] vertices = new SlimDX.Vector3[showVector ? vbCount * 3 : vbCount * 2];
@@ -271,7 +271,7 @@ namespace MeshBrowser.SlimDXRenderer
                 {
                     Point3D p = points[j];
                     Point3D pc = p - c;
-                    double d_c = pc.dotProduct(pc);
+                    double d_c = pc.DotProduct(pc);
                     if (d_c < d)
                     {
                         index = j;
