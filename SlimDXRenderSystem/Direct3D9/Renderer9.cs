@@ -171,16 +171,16 @@ namespace SlimDXRenderSystem.Direct3D9
             try
             {
                 SlimDXRenderSystem.Direct3DBase.Effect superEffect = Singleton<EffectManager>.Instance.SuperEffect;
-                superEffect.SetParameter<Matrix>("VIEW", Singleton<SceneManager>.Instance.Camera.ViewMatrix);
-                superEffect.SetParameter<Matrix>("PROJECTION", Singleton<SceneManager>.Instance.Camera.ProjectionMatrix);
-                superEffect.SetParameter<Matrix>("WORLD", Singleton<SceneManager>.Instance.WorldMatrix);
-                superEffect.SetParameter<Matrix>("WORLDINVTRANSPOSE", Matrix.Transpose(Matrix.Invert(Singleton<SceneManager>.Instance.WorldMatrix)));
+                superEffect.SetParameter<Matrix>(Direct3DBase.Effect.VIEW, Singleton<SceneManager>.Instance.Camera.ViewMatrix);
+                superEffect.SetParameter<Matrix>(Direct3DBase.Effect.PROJECTION, Singleton<SceneManager>.Instance.Camera.ProjectionMatrix);
+                superEffect.SetParameter<Matrix>(Direct3DBase.Effect.WORLD, Singleton<SceneManager>.Instance.WorldMatrix);
+                superEffect.SetParameter<Matrix>(Direct3DBase.Effect.WORLDINVTRANSPOSE, Matrix.Transpose(Matrix.Invert(Singleton<SceneManager>.Instance.WorldMatrix)));
 
-                superEffect.SetParameter<Matrix>("WORLDVIEWPROJECTION", Singleton<SceneManager>.Instance.WorldMatrix*Singleton<SceneManager>.Instance.Camera.ViewMatrix*Singleton<SceneManager>.Instance.Camera.ProjectionMatrix);
-                superEffect.SetParameter<VECTOR3>("CAMERAPOSITION", Singleton<SceneManager>.Instance.Camera.Position);
+                superEffect.SetParameter<Matrix>(Direct3DBase.Effect.WORLDVIEWPROJECTION, Singleton<SceneManager>.Instance.WorldMatrix*Singleton<SceneManager>.Instance.Camera.ViewMatrix*Singleton<SceneManager>.Instance.Camera.ProjectionMatrix);
+                superEffect.SetParameter<VECTOR3>(Direct3DBase.Effect.CAMERAPOSITION, Singleton<SceneManager>.Instance.Camera.Position);
 
-                superEffect.SetParameter<LightStruct>("LIGHT", globalLight.LightStruct);
-                superEffect.SetParameter<LightStruct>("LIGHT2", cursorLight.LightStruct);
+                superEffect.SetParameter<LightStruct>(Direct3DBase.Effect.LIGHT, globalLight.LightStruct);
+                superEffect.SetParameter<LightStruct>(Direct3DBase.Effect.LIGHT2, cursorLight.LightStruct);
 
                 device.Clear(ClearFlags.Target | ClearFlags.ZBuffer, BackgroundColor, 1.0f, 0);
                 device.BeginScene();

@@ -147,9 +147,9 @@ namespace SlimDXRenderSystem.Managers
         {
             try
             {
-                SetParameter("AMBIENTCOLOR", RenderManager.Instance.AmbientLight);
-                SetParameter("AMBIENTINTENSITY", RenderManager.Instance.AmbientIntensity);
-                SetParameter("LIGHTING", RenderManager.Instance.Lighting);
+                SetParameter(Effect.AMBIENTCOLOR, RenderManager.Instance.AmbientLight);
+                SetParameter(Effect.AMBIENTINTENSITY, RenderManager.Instance.AmbientIntensity);
+                SetParameter(Effect.LIGHTING, RenderManager.Instance.Lighting);
             }
             catch(Exception ex)
             {

@@ -124,7 +124,7 @@ namespace SlimDXRenderSystem.Managers
 				worldMatrix = value;
 				// Updating the effect variable:
 				if (EffectManager.Instance.SuperEffect != null) 
-					EffectManager.Instance.SetParameter<Matrix>("WORLD", worldMatrix);
+					EffectManager.Instance.SetParameter<Matrix>(Direct3DBase.Effect.WORLD, worldMatrix);
 			}
 		}
 
@@ -133,8 +133,8 @@ namespace SlimDXRenderSystem.Managers
 		/// </summary>
 		/// <param name="mat">The mat.</param>
 		public void SetWorldTransform(Matrix mat) {
-			EffectManager.Instance.SetParameter<Matrix>("WORLD", mat);
-			EffectManager.Instance.SetParameter<Matrix>("WORLDVIEWPROJECTION", mat * Camera.ViewMatrix * Camera.ProjectionMatrix);
+			EffectManager.Instance.SetParameter<Matrix>(Direct3DBase.Effect.WORLD, mat);
+			EffectManager.Instance.SetParameter<Matrix>(Direct3DBase.Effect.WORLDVIEWPROJECTION, mat * Camera.ViewMatrix * Camera.ProjectionMatrix);
 		}
 
 		#region World building methods
