@@ -318,19 +318,19 @@ namespace SlimDXRenderSystem.Managers {
 			bool keyHeld = false;
 			// Run controller move actions
 			if (controllerMoveKeyActions != null) {
-				foreach (Key action in controllerMoveKeyActions.Keys) {
-					if (keyState.IsPressed(action)) {
+				foreach (Key key in controllerMoveKeyActions.Keys) {
+					if (keyState.IsPressed(key)) {
 						keyHeld = true;
-						controllerMoveKeyActions[action](x, y, z);
+						controllerMoveKeyActions[key](x, y, z);
 					}
 				}
 			}
 			// Run controller roll actions
 			if (controllerRollKeyActions != null) {
-				foreach (Key action in controllerRollKeyActions.Keys) {
-					if (keyState.IsPressed(action)) {
+				foreach (Key key in controllerRollKeyActions.Keys) {
+					if (keyState.IsPressed(key)) {
 						keyHeld = true;
-						controllerRollKeyActions[action](Axis(joystickState.RotationZ) * ROLL_SCALE, z);
+						controllerRollKeyActions[key](Axis(joystickState.RotationZ) * ROLL_SCALE, z);
 					}
 				}
 			}
@@ -362,25 +362,25 @@ namespace SlimDXRenderSystem.Managers {
 
 			// Run element key pressed actions
 			if (keyClickActions != null) {
-				foreach (Key action in keyClickActions.Keys) {
-					if (KeypressTest(action)) {
-						keyClickActions[action]();
+				foreach (Key key in keyClickActions.Keys) {
+					if (KeypressTest(key)) {
+						keyClickActions[key]();
 					}
 				}
 			}
 			// Run element is pressed actions
 			if (keyIsPressedActions != null) {
-				foreach (Key action in keyIsPressedActions.Keys) {
-					if (keyState.IsPressed(action)) {
-						keyIsPressedActions[action](elapsed.TotalMilliseconds);
+				foreach (Key key in keyIsPressedActions.Keys) {
+					if (keyState.IsPressed(key)) {
+						keyIsPressedActions[key](elapsed.TotalMilliseconds);
 					}
 				}
 			}
 			// Run element key released actions
 			if (keyIsReleasedActions != null) {
-				foreach (Key action in keyIsReleasedActions.Keys) {
-					if (keyState.IsReleased(action)) {
-						keyIsReleasedActions[action]();
+				foreach (Key key in keyIsReleasedActions.Keys) {
+					if (keyState.IsReleased(key)) {
+						keyIsReleasedActions[key]();
 					}
 				}
 			}
@@ -403,28 +403,28 @@ namespace SlimDXRenderSystem.Managers {
 
 			// Run element mouse click actions
 			if (mouseClickActions != null) {
-				foreach (MouseObject action in mouseClickActions.Keys) {
-					if (MousepressTest(action)) {
+				foreach (MouseObject button in mouseClickActions.Keys) {
+					if (MousepressTest(button)) {
 						if (Math.Abs(mouseState.X) <= 1 && Math.Abs(mouseState.Y) <= 1 && Math.Abs(mouseState.Z) <= 1)
 							// Make sure the mouse has hardly moved
-							mouseClickActions[action]();
+							mouseClickActions[button]();
 					}
 				}
 			}
 			// Run element mouse is pressed actions
 			if (mouseIsPressedActions != null) {
-				foreach (MouseObject action in mouseIsPressedActions.Keys) {
-					if (mouseState.IsPressed((int)action)) {
-						mouseIsPressedActions[action]();
+				foreach (MouseObject button in mouseIsPressedActions.Keys) {
+					if (mouseState.IsPressed((int)button)) {
+						mouseIsPressedActions[button]();
 					}
 				}
 			}
 
 			// Run element mouse is released actions
 			if (mouseIsReleasedActions != null) {
-				foreach (MouseObject action in mouseIsReleasedActions.Keys) {
-					if (mouseState.IsReleased((int)action)) {
-						mouseIsReleasedActions[action]();
+				foreach (MouseObject button in mouseIsReleasedActions.Keys) {
+					if (mouseState.IsReleased((int)button)) {
+						mouseIsReleasedActions[button]();
 					}
 				}
 			}
@@ -434,9 +434,9 @@ namespace SlimDXRenderSystem.Managers {
 			// mousemove happened:
 			if (mouseMoveKeyActions != null) {
 				if (mouseState.X != 0 || mouseState.Y != 0 || mouseState.Z != 0) {
-					foreach (Key action in mouseMoveKeyActions.Keys) {
-						if (keyState.IsPressed(action)) {
-							mouseMoveKeyActions[action](mouseState.X, mouseState.Y, mouseState.Z);
+					foreach (Key key in mouseMoveKeyActions.Keys) {
+						if (keyState.IsPressed(key)) {
+							mouseMoveKeyActions[key](mouseState.X, mouseState.Y, mouseState.Z);
 						}
 					}
 				}
@@ -446,9 +446,9 @@ namespace SlimDXRenderSystem.Managers {
 			// mousemove happened:
 			if (mouseMoveButActions != null) {
 				if (mouseState.X != 0 || mouseState.Y != 0 || mouseState.Z != 0) {
-					foreach (MouseObject action in mouseMoveButActions.Keys) {
-						if (mouseState.IsPressed((int)action)) {
-							mouseMoveButActions[action](mouseState.X, mouseState.Y, mouseState.Z);
+					foreach (MouseObject button in mouseMoveButActions.Keys) {
+						if (mouseState.IsPressed((int)button)) {
+							mouseMoveButActions[button](mouseState.X, mouseState.Y, mouseState.Z);
 						}
 					}
 				}
