@@ -342,14 +342,13 @@ namespace MeshBrowser.SlimDXRenderer
             Matrix mat = SceneManager.Instance.WorldMatrix * Matrix.Translation(meshGroup.Position.X,
                 meshGroup.Position.Y, meshGroup.Position.Z);
 
-            Vector3 worldMatrix = cursorGroup.Position;
-            Point3D posWorld = new Point3D(worldMatrix.X, worldMatrix.Y, worldMatrix.Z);
+            Vector3 cursorPosition = cursorGroup.Position;
 
             // Inverting that matrix takes the cursor position back into mesh coordinates, so it
             // can be compared directly with the raw vertex positions.
             Matrix invmat = mat;
             invmat.Invert();
-            Vector4 posObject = Vector3.Transform(worldMatrix, invmat);
+            Vector4 posObject = Vector3.Transform(cursorPosition, invmat);
             Point3D posObj = new Point3D(posObject.X, posObject.Y, posObject.Z);
 
             double closestDist = double.MaxValue;
@@ -370,8 +369,8 @@ namespace MeshBrowser.SlimDXRenderer
                 for (int j = 0; j < CurrentObject.Primitives.Length; j++)
                 { 
                     Point3D midPoint = new Point3D();
-                    Point3D temp;
-                    double tempVal;
+                    Point3D offset;
+                    double dist;
                     
                     Triangle prim = CurrentObject.Primitives[j];
                     Point3D p1 = CurrentObject.Points[prim.V1];
@@ -379,12 +378,12 @@ namespace MeshBrowser.SlimDXRenderer
                     Point3D p3 = CurrentObject.Points[prim.V3];
                     midPoint = (p1 + p2 + p3) * (1.0 / (double)3.0);
                     
-                    temp = midPoint - posObj;
-                    tempVal = temp.DotProduct(temp);
-                    if (tempVal < closestDist)
+                    offset = midPoint - posObj;
+                    dist = offset.DotProduct(offset);
+                    if (dist < closestDist)
                     {
                         minIndex = j;
-                        closestDist = tempVal;
+                        closestDist = dist;
                     }
                 }
                 PickPrimitive(minIndex);
@@ -405,14 +404,14 @@ namespace MeshBrowser.SlimDXRenderer
                 SceneManager.Instance.Camera.ProjectionMatrix;
             
             int minIndex = 0;
-            double tempVal;
+            double closestDist;
 
             switch (pick)
             {
                 // Picks the vertex whose projected screen position is nearest the mouse. If no
                 // vertex lands inside the window, minIndex stays 0 and vertex 0 is picked.
                 case PickType.POINTS: 
-                tempVal = double.MaxValue;
+                closestDist = double.MaxValue;
                 for (int i = 0; i < CurrentObject.Points.Length; i++)
                 {
                     Point3D tempPoint = CurrentObject.Points[i];
@@ -436,11 +435,11 @@ namespace MeshBrowser.SlimDXRenderer
                         {
                             // Squared pixel distance to the mouse. Only the ordering matters, so
                             // the square root is skipped.
-                            double tempVal2 = ((cam_X - mouseX) * (cam_X - mouseX)) + ((cam_Y - mouseY) * (cam_Y - mouseY));
-                            if (tempVal2 < tempVal)
+                            double dist = ((cam_X - mouseX) * (cam_X - mouseX)) + ((cam_Y - mouseY) * (cam_Y - mouseY));
+                            if (dist < closestDist)
                             {
                                 minIndex = i;
-                                tempVal = tempVal2;
+                                closestDist = dist;
                             }
                         }
                     }
@@ -451,7 +450,7 @@ namespace MeshBrowser.SlimDXRenderer
                 // Same screen-space search as for points, but each triangle is represented by its
                 // centroid.
                 case PickType.PRIMITIVES:
-                tempVal = double.MaxValue;
+                closestDist = double.MaxValue;
                 pickedPrimId = 0;
                 for (int i = 0; i < CurrentObject.Primitives.Length; i++)
                 {
@@ -477,11 +476,11 @@ namespace MeshBrowser.SlimDXRenderer
                         if (cam_X <= RenderManager.Instance.RenderWindow.ActualWidth &&
                             cam_Y <= RenderManager.Instance.RenderWindow.ActualHeight && cam_X >= 0 && cam_Y >= 0)
                         {
-                            double tempVal2 = ((cam_X - mouseX) * (cam_X - mouseX)) + ((cam_Y - mouseY) * (cam_Y - mouseY));
-                            if (tempVal2 < tempVal)
+                            double dist = ((cam_X - mouseX) * (cam_X - mouseX)) + ((cam_Y - mouseY) * (cam_Y - mouseY));
+                            if (dist < closestDist)
                             {
                                 minIndex = i;
-                                tempVal = tempVal2;
+                                closestDist = dist;
                             }
                         }
                     }
@@ -604,7 +603,7 @@ namespace MeshBrowser.SlimDXRenderer
             int dpi = (int)pInfo.GetValue(null, null);
             double k = (double)(dpi / 96.0);
 
-            Matrix rotation = Matrix.Identity;
+            Matrix scaling = Matrix.Identity;
             Matrix translation = Matrix.Identity;
             
             Framework.BoundingBox box = mesh.BoundingBox;
@@ -618,12 +617,11 @@ namespace MeshBrowser.SlimDXRenderer
             float span = (float)((box.MaxPoint - box.MinPoint).Abs());
             float scale = 1 / span;
             int temp_renderer_scale = 10;
-            // Despite its name, rotation holds only this uniform scaling.
-            rotation *= Matrix.Scaling((float)(scale * k * temp_renderer_scale), (float)(scale * k * temp_renderer_scale), (float)(scale * k * temp_renderer_scale));
+            scaling *= Matrix.Scaling((float)(scale * k * temp_renderer_scale), (float)(scale * k * temp_renderer_scale), (float)(scale * k * temp_renderer_scale));
 
-            // With SlimDX's row-vector convention, translation * rotation centers the mesh first
+            // With SlimDX's row-vector convention, translation * scaling centers the mesh first
             // and then scales it about the origin.
-            SceneManager.Instance.WorldMatrix = translation * rotation;
+            SceneManager.Instance.WorldMatrix = translation * scaling;
             SceneManager.Instance.SceneLights["Default"].Direction = new Vector3(1.0f, 1.0f, 1.0f);
         }
 
