@@ -163,33 +163,33 @@ namespace MeshBrowser.SlimDXRenderer
             Singleton<ModuleManager>.Instance.MeshGroup.Move(direction);
         }
 
-        public void MoveObjectController(float mousex, float mousey, float mousez)
+        public void MoveObjectController(float x, float y, float z)
         {
             Vector3 direction = Vector3.Zero;
 
-            // Each axis is divided by 60 before sensitivity is applied. For example, mousex 30
+            // Each axis is divided by 60 before sensitivity is applied. For example, x = 30
             // with sense 1 moves 0.5 along camera X.
-            direction = Singleton<SceneManager>.Instance.Camera.XAxis * mousex / (float)60;
-            direction += Singleton<SceneManager>.Instance.Camera.YAxis * mousey / (float)60;
-            direction -= Singleton<SceneManager>.Instance.Camera.ZAxis * mousez / (float)60;
+            direction = Singleton<SceneManager>.Instance.Camera.XAxis * x / (float)60;
+            direction += Singleton<SceneManager>.Instance.Camera.YAxis * y / (float)60;
+            direction -= Singleton<SceneManager>.Instance.Camera.ZAxis * z / (float)60;
             float sense = Singleton<ModuleManager>.Instance.Rendersetting.Sensitivity / 100f;
             Singleton<ModuleManager>.Instance.MeshGroup.Move(direction * sense);
         }
 
-        public void MoveCameraController(float mousex, float mousey, float mousez)
+        public void MoveCameraController(float x, float y, float z)
         {
             float sense = Singleton<ModuleManager>.Instance.Rendersetting.Sensitivity / 100f;
             // The divisor is 3, and the y and z inputs are negated.
-            Singleton<SceneManager>.Instance.Camera.Move(sense * mousex / 3f, -sense * mousey / 3f, -sense * mousez / 3f);
+            Singleton<SceneManager>.Instance.Camera.Move(sense * x / 3f, -sense * y / 3f, -sense * z / 3f);
         }
 
-        public void MoveCursor(float mousex, float mousey, float mousez)
+        public void MoveCursor(float x, float y, float z)
         {
             // Offsets are mapped into camera axes below, with z subtracted along the camera Z
             // axis.
-            float dx = (float)mousex / 100f;
-            float dy = (float)mousey / 100f;
-            float dz = (float)mousez / 100f;
+            float dx = (float)x / 100f;
+            float dy = (float)y / 100f;
+            float dz = (float)z / 100f;
             Vector3 direction = Vector3.Zero;
 
             direction = Singleton<SceneManager>.Instance.Camera.XAxis * dx;
@@ -231,14 +231,14 @@ namespace MeshBrowser.SlimDXRenderer
             Singleton<SceneManager>.Instance.Light.Direction = new Vector3((float)(Math.Cos(yaw) * Math.Cos(pitch)), (float)(Math.Sin(pitch)), (float)(Math.Sin(yaw) * Math.Cos(pitch)));
         }
 
-        public void RotateLightController(float mousex, float mousey, float mousez)
+        public void RotateLightController(float x, float y, float z)
         {
             float pitch = (float)Math.Asin(Singleton<SceneManager>.Instance.Light.Direction.Y);
             float yaw = (float)Math.Atan2(Singleton<SceneManager>.Instance.Light.Direction.Z, Singleton<SceneManager>.Instance.Light.Direction.X);
             float sense = Singleton<ModuleManager>.Instance.Rendersetting.Sensitivity / 100f;
             // Unlike RotateLight, pitch is decreased by positive y, and sensitivity is applied.
-            pitch -= sense * mousey / 100f;
-            yaw += sense * mousex / 100f;
+            pitch -= sense * y / 100f;
+            yaw += sense * x / 100f;
 
             Singleton<SceneManager>.Instance.Light.Direction = new Vector3((float)(Math.Cos(yaw) * Math.Cos(pitch)), (float)(Math.Sin(pitch)), (float)(Math.Sin(yaw) * Math.Cos(pitch)));
         }
