@@ -2,7 +2,7 @@
  * Builds a sphere-shaped triangle mesh. It starts from a 12-vertex icosahedron and splits every
  * triangle into four Depth times, pushing each new edge midpoint back onto the unit sphere.
  * Execute drives the steps: the init methods fill a flat index list and a flat x,y,z list, and
- * each splitTrianlges call rewrites both lists in place. The lists are then turned into Point3D
+ * each splitTriangles call rewrites both lists in place. The lists are then turned into Point3D
  * and Triangle arrays on result, with the radius and center applied last. The tetrahedron builders
  * produce the same flat layout.
  */
@@ -44,7 +44,7 @@ namespace MeshBrowser.SlimDXRenderer
       // A depth of 0 or less skips splitting and returns the bare icosahedron with 12 vertices and
       // 20 triangles.
       for (int i = 0; i < depth; i++)
-        splitTrianlges(tris, verts);
+        splitTriangles(tris, verts);
       result = new TriangleMesh();
       // verts stores coordinates back to back, so vertex k occupies entries 3k, 3k+1 and 3k+2.
       Point3D[] pnts = new Point3D[verts.Count / 3];
@@ -76,7 +76,7 @@ namespace MeshBrowser.SlimDXRenderer
     /// the mesh stays closed. One pass over the icosahedron adds one vertex per edge, 12 + 30 = 42
     /// vertices.
     /// </summary>
-    static void splitTrianlges(List<int> triangles, List<double> vertices)
+    static void splitTriangles(List<int> triangles, List<double> vertices)
     {
       Dictionary<Line, int> lidx = new Dictionary<Line, int>();
       List<int> ntriangles = new List<int>();
@@ -262,7 +262,7 @@ namespace MeshBrowser.SlimDXRenderer
     }
 
     /// <summary>
-    /// Builds four triangles over those four vertices in the same flat layout that splitTrianlges
+    /// Builds four triangles over those four vertices in the same flat layout that splitTriangles
     /// takes.
     /// </summary>
     static private List<int> initTetraTris()

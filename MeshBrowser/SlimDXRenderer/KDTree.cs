@@ -34,11 +34,11 @@ namespace MeshBrowser.SlimDXRenderer
     public KDTree(Point3D[] points)
     {
       pnts = points;
-      List<int> indeces = new List<int>();
-      for (int i = 0; i < points.Length; i++) indeces.Add(i);
+      List<int> indices = new List<int>();
+      for (int i = 0; i < points.Length; i++) indices.Add(i);
       root = new Node();
       // The root always needs a point, so an empty array throws while the tree is being built.
-      addChildren(root, indeces, 0, 0);
+      addChildren(root, indices, 0, 0);
 
       maxPoint = new Point3D(double.NegativeInfinity, double.NegativeInfinity, double.NegativeInfinity);
       minPoint = new Point3D(double.PositiveInfinity, double.PositiveInfinity, double.PositiveInfinity);

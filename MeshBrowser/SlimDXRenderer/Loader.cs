@@ -44,11 +44,11 @@ namespace MeshBrowser.SlimDXRenderer
         }
         else
         {
-          MeshLoader mp = new MeshLoader();
-          mp.FileName = fn;
-          mp.Progress = pi;
-          mp.Execute();
-          mesh = mp.Mesh;
+          MeshLoader meshLoader = new MeshLoader();
+          meshLoader.FileName = fn;
+          meshLoader.Progress = pi;
+          meshLoader.Execute();
+          mesh = meshLoader.Mesh;
         }
         // A null mesh also throws here, which leads to the same fallback sphere.
         if (mesh.Points.Length == 0) throw new Exception();

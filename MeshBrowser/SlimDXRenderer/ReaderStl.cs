@@ -64,7 +64,7 @@ namespace MeshBrowser.SlimDXRenderer
             verticesHash.Clear();
             StreamReader streamReader = new StreamReader(fileName);
             string line = null;
-            int tempCount = 0;
+            int numberOfLoops = 0;
             try
             {
                 // Reads data from file, until end of input file.
@@ -84,7 +84,7 @@ namespace MeshBrowser.SlimDXRenderer
                         if (line.StartsWith("OUTER LOOP"))
                     {
                         // Read triangle vertices from file.
-                        tempCount++;
+                        numberOfLoops++;
                         // ReadTriangleVertex consumes the three point lines itself, so they never
                         // reach the keyword checks above.
                         ReadTriangleVertex(ref streamReader);
@@ -104,7 +104,7 @@ namespace MeshBrowser.SlimDXRenderer
             cellNormalsArray.TrimToSize();
             numberOfCells = cellNormalsArray.Count;
             // Tests if all cells have normals.
-            if (numberOfCells != tempCount)
+            if (numberOfCells != numberOfLoops)
             {
                 // A facet without a normal line, or a normal without an "outer loop", makes the
                 // two counts differ.
@@ -277,12 +277,12 @@ namespace MeshBrowser.SlimDXRenderer
         {
             int i = 0;
             // Writes vertices.
-            foreach(Point3D veretex in verticesHash.Keys)
+            foreach(Point3D vertex in verticesHash.Keys)
             {
                 // Hashtable enumeration order is arbitrary, so each vertex is stored at the index
                 // held as its value rather than at its position in the enumeration. Triangles keep
                 // their file order.
-                dataSet.AddVertex((int)verticesHash[veretex], veretex);
+                dataSet.AddVertex((int)verticesHash[vertex], vertex);
             }
             // Writes cells.
             i = 0;

@@ -275,7 +275,7 @@ namespace MeshBrowser.SlimDXRenderer
         {
             int count = 0;
             // The current mesh index is kept so the view can return to it after the capture run.
-            int currentCount = ModuleManager.Instance.CurrentMesh;
+            int currentMesh = ModuleManager.Instance.CurrentMesh;
             ModuleManager.Instance.CurrentMesh = 0;
             // Each pass captures the current mesh with a running frame number; with MeshCount 3,
             // frames 0, 1 and 2 come from meshes 0, 1 and 2, and CurrentMesh ends at 3.
@@ -289,7 +289,7 @@ namespace MeshBrowser.SlimDXRenderer
                 ModuleManager.Instance.CurrentMesh = ModuleManager.Instance.CurrentMesh + 1;
             }
             // Restoring is needed because the loop leaves CurrentMesh one past the last mesh.
-            ModuleManager.Instance.CurrentMesh = currentCount;
+            ModuleManager.Instance.CurrentMesh = currentMesh;
         }
     }
 }

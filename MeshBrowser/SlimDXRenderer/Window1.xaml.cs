@@ -94,7 +94,7 @@ namespace MeshBrowser.SlimDXRenderer
 
 			Initialize();
 			m_slimDXControl.addRenderingCallback();
-			m_slimDXControl.InitManagers2(this);
+			m_slimDXControl.InitInputManager(this);
 			InputManager.Instance.AddKeyClickAction(Key.PageDown, LoadNextMesh);
 			InputManager.Instance.AddKeyClickAction(Key.PageUp, LoadPreviousMesh);
 			InputManager.Instance.AddControllerSwipeLeftAction(LoadNextMesh);
@@ -447,23 +447,23 @@ namespace MeshBrowser.SlimDXRenderer
 				return;
 			}
 			string[] fileNames = Directory.GetFiles(openFileName.Substring(0, openFileName.LastIndexOf("\\")));
-			List<string> imageFileNames = new List<string>();
+			List<string> meshFileNames = new List<string>();
 			foreach (string fn in fileNames)
 			{
 				if (isFileSupported(fn))
-					imageFileNames.Add(fn);
+					meshFileNames.Add(fn);
 			}
 
-			for (int i = 0; i < imageFileNames.Count; i++)
+			for (int i = 0; i < meshFileNames.Count; i++)
 			{
 				// Exact string match against the full paths returned by Directory.GetFiles; if the
 				// current file isn't found, nothing is loaded.
-				if (imageFileNames[i] == openFileName)
+				if (meshFileNames[i] == openFileName)
 				{
-					if (i + 1 < imageFileNames.Count)
-						loadMesh(imageFileNames[i + 1]);
+					if (i + 1 < meshFileNames.Count)
+						loadMesh(meshFileNames[i + 1]);
 					else
-						loadMesh(imageFileNames[0]);
+						loadMesh(meshFileNames[0]);
 					break;
 				}
 			}
@@ -480,21 +480,21 @@ namespace MeshBrowser.SlimDXRenderer
 				return;
 			}
 			string[] fileNames = Directory.GetFiles(openFileName.Substring(0, openFileName.LastIndexOf("\\")));
-			List<string> imageFileNames = new List<string>();
+			List<string> meshFileNames = new List<string>();
 			foreach (string fn in fileNames)
 			{
 				if (isFileSupported(fn))
-					imageFileNames.Add(fn);
+					meshFileNames.Add(fn);
 			}
 
-			for (int i = 0; i < imageFileNames.Count; i++)
+			for (int i = 0; i < meshFileNames.Count; i++)
 			{
-				if (imageFileNames[i] == openFileName)
+				if (meshFileNames[i] == openFileName)
 				{
 					if (i - 1 < 0)
-						loadMesh(imageFileNames[imageFileNames.Count - 1]);
+						loadMesh(meshFileNames[meshFileNames.Count - 1]);
 					else
-						loadMesh(imageFileNames[i - 1]);
+						loadMesh(meshFileNames[i - 1]);
 					break;
 				}
 			}

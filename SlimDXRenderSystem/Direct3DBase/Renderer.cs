@@ -47,7 +47,7 @@ namespace SlimDXRenderSystem.Direct3DBase
         public abstract void DrawPoint(SlimDX.Vector3 pos);
         public abstract void CaptureScreenshot(string name, int number);
         public abstract void CaptureScreenshot(string name);
-        public abstract void SaveLightTransformations(string filname);
-        public abstract void LoadLightTransformations(string filname);
+        public abstract void SaveLightTransformations(string filename);
+        public abstract void LoadLightTransformations(string filename);
     }
 }

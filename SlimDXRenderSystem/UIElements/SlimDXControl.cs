@@ -56,7 +56,7 @@ namespace SlimDXRenderSystem.UIElements
 		/// <summary>
 		/// Starts the input devices on the window and acquires keyboard and mouse.
 		/// </summary>
-		public void InitManagers2(Window window)
+		public void InitInputManager(Window window)
 		{
 			InputManager.Instance.Initialize(new WindowInteropHelper(window).Handle);
 			InputManager.Instance.AcquiredKeyboard = true;
