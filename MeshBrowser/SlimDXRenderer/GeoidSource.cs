@@ -37,10 +37,8 @@ namespace MeshBrowser.SlimDXRenderer
     /// </summary>
     public void Execute(double scale, Point3D center)
     {
-      List<int> tris = new List<int>();
-      List<double> verts = new List<double>();
-      tris = initIcosaTris();
-      verts = initIcosaVerts();
+      List<int> tris = initIcosaTris();
+      List<double> verts = initIcosaVerts();
       // A depth of 0 or less skips splitting and returns the bare icosahedron with 12 vertices and
       // 20 triangles.
       for (int i = 0; i < depth; i++)

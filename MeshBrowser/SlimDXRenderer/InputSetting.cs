@@ -165,13 +165,11 @@ namespace MeshBrowser.SlimDXRenderer
 
         public void MoveObjectController(float x, float y, float z)
         {
-            Vector3 direction = Vector3.Zero;
-
             // Each axis is divided by 60 before sensitivity is applied. For example, x = 30
             // with sense 1 moves 0.5 along camera X.
-            direction = Singleton<SceneManager>.Instance.Camera.XAxis * x / (float)60;
-            direction += Singleton<SceneManager>.Instance.Camera.YAxis * y / (float)60;
-            direction -= Singleton<SceneManager>.Instance.Camera.ZAxis * z / (float)60;
+            Vector3 direction = Singleton<SceneManager>.Instance.Camera.XAxis * x / 60f;
+            direction += Singleton<SceneManager>.Instance.Camera.YAxis * y / 60f;
+            direction -= Singleton<SceneManager>.Instance.Camera.ZAxis * z / 60f;
             float sense = Singleton<ModuleManager>.Instance.Rendersetting.Sensitivity / 100f;
             Singleton<ModuleManager>.Instance.MeshGroup.Move(direction * sense);
         }
@@ -187,12 +185,11 @@ namespace MeshBrowser.SlimDXRenderer
         {
             // Offsets are mapped into camera axes below, with z subtracted along the camera Z
             // axis.
-            float dx = (float)x / 100f;
-            float dy = (float)y / 100f;
-            float dz = (float)z / 100f;
-            Vector3 direction = Vector3.Zero;
+            float dx = x / 100f;
+            float dy = y / 100f;
+            float dz = z / 100f;
 
-            direction = Singleton<SceneManager>.Instance.Camera.XAxis * dx;
+            Vector3 direction = Singleton<SceneManager>.Instance.Camera.XAxis * dx;
             direction += Singleton<SceneManager>.Instance.Camera.YAxis * dy;
             direction -= Singleton<SceneManager>.Instance.Camera.ZAxis * dz;
             float sense = Singleton<ModuleManager>.Instance.Rendersetting.Sensitivity / 100f;

@@ -453,7 +453,6 @@ namespace MeshBrowser.SlimDXRenderer
       {
         int medIndex = median(list, axis);
         n.point = list[medIndex];
-        double medval = pnts[list[medIndex]][axis];
 
         List<int> lft = new List<int>();
         List<int> rgt = new List<int>();

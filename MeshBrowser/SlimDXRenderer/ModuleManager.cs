@@ -238,7 +238,7 @@ namespace MeshBrowser.SlimDXRenderer
                     
                     // Reports fractional progress per slot. With 4 slots this gives 0.25, 0.5,
                     // 0.75 and then 1.
-                    Progress = (float)(i + 1) / (float)(objects.Length);
+                    Progress = (float)(i + 1) / objects.Length;
                 }
                 
                 Progress = 1;
@@ -376,7 +376,7 @@ namespace MeshBrowser.SlimDXRenderer
                     Point3D p1 = CurrentObject.Points[prim.V1];
                     Point3D p2 = CurrentObject.Points[prim.V2];
                     Point3D p3 = CurrentObject.Points[prim.V3];
-                    midPoint = (p1 + p2 + p3) * (1.0 / (double)3.0);
+                    midPoint = (p1 + p2 + p3) * (1.0 / 3.0);
                     
                     offset = midPoint - posObj;
                     dist = offset.DotProduct(offset);
@@ -461,7 +461,7 @@ namespace MeshBrowser.SlimDXRenderer
                     Point3D p1 = CurrentObject.Points[prim.V1];
                     Point3D p2 = CurrentObject.Points[prim.V2];
                     Point3D p3 = CurrentObject.Points[prim.V3];
-                    midPoint = (p1 + p2 + p3) * (1.0 / (double)3.0);
+                    midPoint = (p1 + p2 + p3) * (1.0 / 3.0);
 
                     v = new Vector3((float)midPoint.X, (float)midPoint.Y, (float)midPoint.Z);
                     pos = Vector3.Transform(v, mat);
@@ -533,7 +533,7 @@ namespace MeshBrowser.SlimDXRenderer
                     Point3D p1 = CurrentObject.Points[prim.V1];
                     Point3D p2 = CurrentObject.Points[prim.V2];
                     Point3D p3 = CurrentObject.Points[prim.V3];
-                    midPoint = (p1 + p2 + p3) * (1.0 / (double)3.0);
+                    midPoint = (p1 + p2 + p3) * (1.0 / 3.0);
 
                     v = new Vector3((float)midPoint.X, (float)midPoint.Y, (float)midPoint.Z);
                     pos = Vector3.Transform(v, mat);
@@ -563,7 +563,7 @@ namespace MeshBrowser.SlimDXRenderer
                         Point3D p1 = CurrentObject.Points[prim.V1];
                         Point3D p2 = CurrentObject.Points[prim.V2];
                         Point3D p3 = CurrentObject.Points[prim.V3];
-                        midPoint = (p1 + p2 + p3) * (1.0 / (double)3.0);
+                        midPoint = (p1 + p2 + p3) * (1.0 / 3.0);
 
                         v = new Vector3((float)p1.X, (float)p1.Y, (float)p1.Z);
                         pos = Vector3.Transform(v, mat);
@@ -601,7 +601,7 @@ namespace MeshBrowser.SlimDXRenderer
             System.Reflection.PropertyInfo pInfo = typeof(SystemParameters).GetProperty("DpiX",
                 BindingFlags.NonPublic | BindingFlags.Static);
             int dpi = (int)pInfo.GetValue(null, null);
-            double k = (double)(dpi / 96.0);
+            double k = dpi / 96.0;
 
             Matrix scaling = Matrix.Identity;
             Matrix translation = Matrix.Identity;

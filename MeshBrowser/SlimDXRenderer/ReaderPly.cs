@@ -168,8 +168,7 @@ namespace MeshBrowser.SlimDXRenderer
             byte ok = 0x02;
             Format format = Format.ascii;
 
-            ReadingStage readingStage = new ReadingStage();
-            readingStage = ReadingStage.none;
+            ReadingStage readingStage = ReadingStage.none;
 
             // vertexDataLength is the byte size of one whole vertex record. vertexCoordinateLength
             // is the width of the first vertex property, which is used for x, y and z.
@@ -684,8 +683,7 @@ namespace MeshBrowser.SlimDXRenderer
                         coord[2] = BitConverter.ToSingle(vertexData, 8);
                         // Bytes after the coordinates start at offset 12 for floats and 24 for
                         // doubles. ReadProps copies them into the per-vertex attribute arrays.
-                        int bb = 12;
-                        bb = ReadProps(i, vertexData, bb);
+                        ReadProps(i, vertexData, 12);
 
                     }
                     else if (vertexCoordinateLength == 8)
@@ -693,8 +691,7 @@ namespace MeshBrowser.SlimDXRenderer
                         coord[0] = BitConverter.ToDouble(vertexData, 0);
                         coord[1] = BitConverter.ToDouble(vertexData, 8);
                         coord[2] = BitConverter.ToDouble(vertexData, 16);
-                        int bb = 24;
-                        bb = ReadProps(i, vertexData, bb);
+                        ReadProps(i, vertexData, 24);
                     }
                     dataSet.AddVertex(i, new Point3D(coord[0], coord[1], coord[2]));
                     if (i % 10000 == 0)

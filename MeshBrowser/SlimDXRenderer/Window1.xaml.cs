@@ -275,7 +275,7 @@ namespace MeshBrowser.SlimDXRenderer
 		private void loadMesh(string fn)
 		{
 			setFileName(fn);
-			Loader loader = new Loader();;
+			Loader loader = new Loader();
 			// Binding the loader as DataContext lets the progress bar follow it while the file is
 			// read.
 			ProgressBar.DataContext = loader;
@@ -283,15 +283,12 @@ namespace MeshBrowser.SlimDXRenderer
 			new System.Threading.Thread(delegate()
 			{
 				System.Threading.Monitor.Enter(loadLock);
-				TriangleMesh[] meshes = new TriangleMesh[1];
-				meshes[0] = loader.Load(fn, updateProgress);
+				TriangleMesh mesh = loader.Load(fn, updateProgress);
 				// A file that loads before onLoaded finishes still waits here before touching the
 				// managers.
 				while (initializing)
 					System.Threading.Thread.Sleep(100);
 
-				TriangleMesh mesh = null;
-				mesh = meshes[0];
 				if (!lockCamera)
 					ModuleManager.Instance.SetTransforms(mesh);
 

@@ -213,10 +213,7 @@ namespace SlimDXRenderSystem.Direct3D9
                 fontSprite = new Sprite(device);
 
             if (font == null)
-            {
-                System.Drawing.Font font2 = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 12);
-                font = new Font(device, font2);
-            }
+                font = new Font(device, new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 12));
 
             fontSprite.Begin(SpriteFlags.AlphaBlend | SpriteFlags.SortTexture);
             if (Singleton<RenderManager>.Instance.RenderTextAction != null)
