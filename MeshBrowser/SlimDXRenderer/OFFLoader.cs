@@ -69,8 +69,6 @@ namespace MeshBrowser.SlimDXRenderer
       string[] tmpArr;
       int numVerts, numTris;
 
-      int progCounter;
-
       System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.GetCultureInfo("en-US");
 
       // Read at once, so the file is closed again whether it loads or a format error is thrown.
@@ -91,18 +89,12 @@ namespace MeshBrowser.SlimDXRenderer
       // are rejected before the arrays are allocated.
       if ((long)numVerts + (long)numTris > sr.BaseStream.Length) throw new Exception("Wrong file format.");
 
-      double invNum = 1.0 / ((double)numVerts + (double)numTris);
-      int progStep = numVerts / 10;
-      int progStep2 = numTris / 10;
-
       _res = new TriangleMesh();
 
       Point3D[] vertices = new Point3D[numVerts];
       Triangle[] tris = new Triangle[numTris];
 
-      progCounter = progStep;
-
-      for (int i = 0; i < numVerts; i++, progCounter++)
+      for (int i = 0; i < numVerts; i++)
       {
         //Provides new reading method supporting input vertices separated by space (Not only Marching Cube Algorithm, but many other online converters create OFF files in this way)
         //Also supports multiple spaces and trims new line characters - some files (ball.off, for example), even contain space and new line at the end of the line!
@@ -115,10 +107,9 @@ namespace MeshBrowser.SlimDXRenderer
         if (i % 10000 == 0)
           progress((double)i / (double)numVerts/2.0);
       }
-      progCounter = progStep2;
 
       //Perform similiar operation as for the vertices. New reading method supports redundant spaces, as well as new line characters
-      for (int i = 0; i < numTris; i++, progCounter++)
+      for (int i = 0; i < numTris; i++)
       {
         line = ReadLine(sr); tmpArr = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         int cellType = int.Parse(tmpArr[0], ci);

@@ -81,14 +81,14 @@ namespace MeshBrowser.SlimDXRenderer
                     firstVertex = index;
                     while (!line.Contains("]"))
                     {
-                        var list2 = line.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
-                        foreach (var item in list2)
+                        var tokens = line.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
+                        foreach (var item in tokens)
                             list.Add(double.Parse(item, numbInfo));
                         line = sr.ReadLine();
                     }
                     string tmp = line.Substring(0, line.IndexOf(']'));
-                    var list3 = tmp.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (var item in list3)
+                    var lastTokens = tmp.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
+                    foreach (var item in lastTokens)
                         list.Add(double.Parse(item, numbInfo));
                     for (int i = 0; i < list.Count / 3; i++)
                     {
@@ -103,14 +103,14 @@ namespace MeshBrowser.SlimDXRenderer
                     var list = new System.Collections.Generic.List<int>();
                     while (!line.Contains("]"))
                     {
-                        var list2 = line.Split(new char[] {' ', ','}, StringSplitOptions.RemoveEmptyEntries);
-                        foreach (var item in list2)
+                        var tokens = line.Split(new char[] {' ', ','}, StringSplitOptions.RemoveEmptyEntries);
+                        foreach (var item in tokens)
                             list.Add(int.Parse(item));
                         line = sr.ReadLine();
                     }
                     string tmp = line.Substring(0, line.IndexOf(']'));
-                    var list3 = tmp.Split(new char[] {' ', ','}, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (var item in list3)
+                    var lastTokens = tmp.Split(new char[] {' ', ','}, StringSplitOptions.RemoveEmptyEntries);
+                    foreach (var item in lastTokens)
                         list.Add(int.Parse(item));
                     for (int i = 0; i < list.Count / 4; i++)
                     {
